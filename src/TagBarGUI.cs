@@ -14,6 +14,7 @@ using TagBar.Properties;
 using TagBar.Base;
 using TagBar.GUI.Preferences;
 using TagBar.LastFm;
+using Version = VersionChecker.Version;
 #endregion
 
 namespace TagBar.GUI

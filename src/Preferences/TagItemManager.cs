@@ -7,7 +7,6 @@ namespace TagBar.GUI.Preferences {
 	using TagBar;
 	using log4net;
 	using TagBar;
-	using ConfigurationManager;
 	using TagBar;
 	using Version = VersionChecker.Version;
 
