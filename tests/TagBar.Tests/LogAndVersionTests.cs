@@ -19,14 +19,11 @@ namespace TagBar.Tests
         [Fact]
         public void TheLogWindowShowsTheLogThatLog4netHoldsOpenAndReadsItAgain()
         {
-            LogDisplay display = LogDisplay.GetInstance();
-            display.LogFilePath = Path.Combine(this.Folder, "TagBar.log");
-            display.Show();
-            Assert.Contains("no log file", Field<TextBox>(display, "textBoxLog").Text);
-            display.Dispose();
+            string logFile = Path.Combine(this.Folder, "TagBar.log");
+            Assert.Contains("no log file", ShownLog(logFile));
 
             FileAppender appender = new FileAppender();
-            appender.File = Path.Combine(this.Folder, "TagBar.log");
+            appender.File = logFile;
             appender.Layout = new PatternLayout("%message%newline");
             appender.ActivateOptions();
             string repository = Guid.NewGuid().ToString();
@@ -35,18 +32,9 @@ namespace TagBar.Tests
             {
                 ILog log = LogManager.GetLogger(repository, "test");
                 log.Info("first line");
-                display = LogDisplay.GetInstance();
-                display.LogFilePath = appender.File;
-                display.Show();
-                Assert.Contains("first line", Field<TextBox>(display, "textBoxLog").Text);
-                display.Dispose();
-
+                Assert.Contains("first line", ShownLog(logFile));
                 log.Info("second line");
-                display = LogDisplay.GetInstance();
-                display.LogFilePath = appender.File;
-                display.Show();
-                Assert.Contains("second line", Field<TextBox>(display, "textBoxLog").Text);
-                display.Dispose();
+                Assert.Contains("second line", ShownLog(logFile));
             }
             finally
             {
@@ -80,6 +68,19 @@ namespace TagBar.Tests
 
                 Assert.Equal(newer, checker.CheckNewVersionAvailable(running, false));
             }
+        }
+
+        /// <summary>
+        /// Shows the Log window over the file, as the tray menu does, and closes it again.
+        /// </summary>
+        private static string ShownLog(string logFile)
+        {
+            LogDisplay display = LogDisplay.GetInstance();
+            display.LogFilePath = logFile;
+            display.Show();
+            string text = Field<TextBox>(display, "textBoxLog").Text;
+            display.Dispose();
+            return text;
         }
     }
 }
