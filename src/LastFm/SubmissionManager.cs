@@ -77,8 +77,8 @@ namespace TagBar.LastFm
             drop.Value = value;
             if (data.GetDataPresent(DataFormats.FileDrop))
             {
-                drop.Files = (string[])data.GetData(DataFormats.FileDrop);
-                drop.Items = drop.Files;
+                drop.FileDrop = true;
+                drop.Items = (string[])data.GetData(DataFormats.FileDrop);
             }
             else if (data.GetDataPresent(typeof(string)))
             {
@@ -157,7 +157,7 @@ namespace TagBar.LastFm
             string track = null;
             try
             {
-                if (drop.Files != null)
+                if (drop.FileDrop)
                 {
                     this.counters.DropedFiles++;
                     using (TagLib.File file = TagLib.File.Create(item))
@@ -255,7 +255,7 @@ namespace TagBar.LastFm
 
         private class Drop
         {
-            public string[] Files;
+            public bool FileDrop;
             public string[] Items;
             public SubmitType SubmitType;
             public TagMode TagMode;
