@@ -1,11 +1,16 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using LastFmStandIn;
+using TagBar.Base;
+using TagBar.GUI;
+using TagBar.GUI.Preferences;
+using Xunit;
 
 // The tests share the process's environment and the stand-in's file setting.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -45,12 +50,87 @@ namespace TagBar.Tests
         }
 
         /// <summary>
-        /// Raises a control's event as Windows Forms does, through its protected On method.
+        /// Raises a component's event as Windows Forms does, through its non-public On method.
         /// </summary>
-        protected static void Raise(Control control, string onEvent, EventArgs e)
+        protected static void Raise(object component, string onEvent, EventArgs e)
         {
-            typeof(Control).GetMethod(onEvent, BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(control, new object[] { e });
+            component.GetType().GetMethod(onEvent, BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(component, new object[] { e });
+        }
+
+        /// <summary>
+        /// Settings with alice signed in to the stand-in and a tag button for each
+        /// "Category/name" (tag and value alike, Tag, Artist); the caller saves them.
+        /// </summary>
+        protected static ConfigurationManager SignedInSettings(params string[] items)
+        {
+            ConfigurationManager config = new ConfigurationManager();
+            config.Initialize();
+            config.Start();
+            config.CheckForUpdate = false;
+            config.UserName = "alice";
+            config.SessionKeys.Add(new StringKeyValuePair("alice", new LastFmService().GetSession("alice")));
+            foreach (string item in items)
+            {
+                string[] names = item.Split('/');
+                if (!config.CategoryManager.Contains(names[0]))
+                {
+                    config.CategoryManager[names[0]] = new CategoryParameters();
+                }
+
+                SimpleTagItem sti = new SimpleTagItem(names[0], names[1], names[1], SubmitType.Tag, TagMode.Artist);
+                config.CategoryManager[names[0]].ItemsDict[sti] = sti;
+            }
+
+            return config;
+        }
+
+        /// <summary>
+        /// Starts the bar from the saved settings, as Program.Main does, on a thread of its own.
+        /// </summary>
+        protected static void WithBar(Action<TagBarGUI> use)
+        {
+            OnThreadOfItsOwn(() =>
+            {
+                using (TagBarGUI tagBar = new TagBarGUI())
+                {
+                    tagBar.Show();
+                    use(tagBar);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Handles the Preferences dialog once it is shown, from within its modal loop.
+        /// </summary>
+        protected static void WhenPreferencesOpen(Action<PreferencesDialog> handle)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+            timer.Tick += (sender, e) =>
+            {
+                PreferencesDialog dialog = Application.OpenForms.OfType<PreferencesDialog>().FirstOrDefault();
+                if (dialog != null && dialog.Visible)
+                {
+                    timer.Dispose();
+                    handle(dialog);
+                }
+            };
+            timer.Start();
+        }
+
+        /// <summary>
+        /// Lets the GUI thread handle its messages until the condition holds, for ten seconds at most.
+        /// </summary>
+        protected static void WaitFor(Func<bool> condition)
+        {
+            DateTime end = DateTime.Now.AddSeconds(10);
+            while (!condition() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+
+            Assert.True(condition());
         }
 
         protected static void OnThreadOfItsOwn(Action action)
