@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using LastFmStandIn;
 using TagBar.GUI;
 using TagBar.GUI.Preferences;
 using TagBar.LastFm;
@@ -92,6 +93,34 @@ namespace TagBar.Tests
                 new[] { new SimpleTagItem("Genres", "rock", "rock", SubmitType.Tag, TagMode.Artist) },
                 loaded.CategoryManager["Genres"].ItemsDict.Values.Cast<SimpleTagItem>());
             Assert.Equal(14F, loaded.TagFontLove.Size);
+        }
+
+        [Fact]
+        public void TagRowsOfferTheUsersTagsAndPlaylistRowsThePlaylistsOnceTheyArrive()
+        {
+            ConfigurationManager config = SignedInSettings("Genres/rock");
+            string session = config.SessionKeys.Single().Value;
+            new LastFmService().AddTag(session, "Artist A", null, null, "jazz");
+            new LastFmService().AddToPlaylist(session, "Mix", "Artist A", "Song A");
+            SimpleTagItem mix = new SimpleTagItem("Genres", "mix", "Mix", SubmitType.Playlist, TagMode.Track);
+            config.CategoryManager["Genres"].ItemsDict[mix] = mix;
+            config.SaveConfiguration();
+
+            WithBar(tagBar =>
+            {
+                ComboBox[] values = null;
+                WhenPreferencesOpen(dialog =>
+                {
+                    values = Rows(Field<TabControl>(dialog, "tabControlCategories").TabPages[0].Controls[0])
+                        .Select(row => Field<ComboBox>(row, "comboBoxValue")).ToArray();
+                    WaitFor(() => values.All(value => value.Items.Count > 0));
+                    dialog.Close();
+                });
+                Field<ToolStripMenuItem>(tagBar, "ToolStripMenuItemPreferences").PerformClick();
+
+                Assert.Equal(new[] { "Mix" }, values[0].Items.Cast<string>());
+                Assert.Equal(new[] { "jazz" }, values[1].Items.Cast<string>());
+            });
         }
 
         private static IEnumerable<TagItem> Rows(Control manager)
