@@ -612,7 +612,6 @@ namespace TagBar.GUI
 
         private void gen_MouseLeave(object sender, EventArgs e)
         {
-            Thread.Sleep(1000);
             this.tmrFade.Enabled = config.Fade;
         }
 

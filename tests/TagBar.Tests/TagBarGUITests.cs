@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -108,7 +109,10 @@ namespace TagBar.Tests
 
             WithBar(tagBar =>
             {
+                // Leaving the bar hands back to the GUI thread at once: the fade timer does the waiting.
+                Stopwatch watch = Stopwatch.StartNew();
                 Raise(tagBar, "OnMouseLeave", EventArgs.Empty);
+                Assert.InRange(watch.ElapsedMilliseconds, 0, 500);
                 if (fade)
                 {
                     WaitFor(() => tagBar.Opacity <= config.FadeTo);
