@@ -137,8 +137,11 @@ namespace TagBar.GUI
             this.submitType = submitType;
             this.tagMode = submitMode;
 
+            DragDrop -= new DragEventHandler(lblTag_DragDrop);
             DragDrop += new DragEventHandler(lblTag_DragDrop);
+            DragEnter -= new DragEventHandler(lblTag_DragEnter);
             DragEnter += new DragEventHandler(lblTag_DragEnter);
+            DragLeave -= new EventHandler(lblTag_DragLeave);
             DragLeave += new EventHandler(lblTag_DragLeave);
             
             //Create Tooltip
@@ -284,11 +287,11 @@ namespace TagBar.GUI
                         return;
                     }
 
-                    string[] arrayWebSite = (regexToMatch.Replace(UrlAddress, "")).Split('/');
+                    string[] arrayWebSite = (regexToMatch.Replace(UrlAddress, "")).TrimEnd('/').Split('/');
 
-                    // The prefix has been stripped, so the segment count decides the link kind.
-                    // "Artist" gives 1, "Artist/Album" gives 2 and "Artist/x/Track" gives 3. A
-                    // trailing slash adds an empty segment, so "Artist/" counts as 2.
+                    // The prefix and a trailing slash have been stripped, so the segment count
+                    // decides the link kind. "Artist" gives 1, "Artist/Album" gives 2 and
+                    // "Artist/x/Track" gives 3.
                     switch (arrayWebSite.Length)
                     {
                         case 1:
@@ -489,6 +492,7 @@ namespace TagBar.GUI
             this.labelText.ForeColorChanged += new System.EventHandler(this.properties_changed);
             this.labelText.MouseUp += new System.Windows.Forms.MouseEventHandler(this.labelText_MouseUp);
             this.labelText.DragEnter += new System.Windows.Forms.DragEventHandler(this.lblTag_DragEnter);
+            this.labelText.DragLeave += new System.EventHandler(this.lblTag_DragLeave);
             this.labelText.MouseEnter += new System.EventHandler(this.labelText_MouseEnter);
             // 
             // contextMenuStrip

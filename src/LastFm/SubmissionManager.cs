@@ -179,7 +179,7 @@ namespace TagBar.LastFm
                     string url = HttpUtility.UrlDecode(item.Trim());
                     int start = url.IndexOf("/music/", StringComparison.Ordinal);
                     string[] parts = start < 0
-                        ? new string[0] : url.Substring(start + 7).Split('/');
+                        ? new string[0] : url.Substring(start + 7).TrimEnd('/').Split('/');
                     artist = parts.Length > 0 ? parts[0] : null;
                     album = parts.Length == 2 ? parts[1] : null;
                     track = parts.Length == 3 ? parts[2] : null;
