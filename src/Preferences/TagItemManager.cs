@@ -128,13 +128,14 @@ namespace TagBar.GUI.Preferences {
 
 		/// <summary>
 		/// Replaces all content. The panels are recreated, and the given rows are re-parented and
-		/// subscribed. Calling this again with the same TagItem instances adds a second set of
-		/// handlers to them.
+		/// subscribed once. The old panels are disposed with the rows that were not given again.
 		/// </summary>
 		public  void ShowItems(List<TagItem> itemList, Color tagColor, bool showSeparators) {
 			this.itemList = itemList;
 			this.tagColor = tagColor;
 			ShowSeparators = showSeparators;
+			Panel oldPanelTagItem = panelTagItem;
+			Panel oldPanelTagItemColor = panelTagItemColor;
 			this.Controls.Clear();
 
 			#region Create Controls to Add
@@ -155,10 +156,15 @@ namespace TagBar.GUI.Preferences {
 			foreach(TagItem item in itemList) {
 				#region TagItem Events
 
+				item.Modified -= new System.EventHandler(item_Modified);
 				item.Modified += new System.EventHandler(item_Modified);
+				item.AddListItem -= new AddListItemEventHandler(item_AddListItem);
 				item.AddListItem += new AddListItemEventHandler(item_AddListItem);
+				item.RemoveListItem -= new RemoveListItemEventHandler(item_RemoveListItem);
 				item.RemoveListItem += new RemoveListItemEventHandler(item_RemoveListItem);
+				item.MoveItemUp -= new MoveItemUpEventHandler(item_MoveItemUp);
 				item.MoveItemUp += new MoveItemUpEventHandler(item_MoveItemUp);
+				item.MoveItemDown -= new MoveItemDownEventHandler(item_MoveItemDown);
 				item.MoveItemDown += new MoveItemDownEventHandler(item_MoveItemDown);
 
 				#endregion TagItem Events
@@ -177,6 +183,7 @@ namespace TagBar.GUI.Preferences {
 			#region Category Events
 
 				// Chooser changes are reported through the same Modified event as row edits.
+				prefsChooser.PropertiesChanged -= new System.EventHandler(item_Modified);
 				prefsChooser.PropertiesChanged += new System.EventHandler(item_Modified);
 
 				#endregion Category Events
@@ -189,6 +196,8 @@ namespace TagBar.GUI.Preferences {
 			// Bottom panel claims its strip first and Fill takes the rest.
 			this.Controls.Add(panelTagItem);
 			this.Controls.Add(panelTagItemColor);
+			oldPanelTagItem.Dispose();
+			oldPanelTagItemColor.Dispose();
 			
 			
 		}
