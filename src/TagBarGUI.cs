@@ -154,6 +154,7 @@ namespace TagBar.GUI
                 // bottom edge, so the two windows overlap by a single row.
                 this.infoBox.Left = this.Left + this.Width - this.infoBox.Width;
                 this.infoBox.Top = this.Top + this.Height - 1;
+                this.infoBox.GotFocus -= new EventHandler(this.infoBox_GotFocus);
                 this.infoBox.GotFocus += new EventHandler(this.infoBox_GotFocus);
             }
         }
@@ -290,6 +291,7 @@ namespace TagBar.GUI
                         + this.config.UserName
                         + " hasn't been found. LastFmSharpManager can't be "
                         + "initialized");
+                    lfsm.Dispose();
                 }
                 else
                 {
@@ -313,6 +315,12 @@ namespace TagBar.GUI
 
                         // The submitter is stored only after SetSession returned without throwing.
                         // A failed login therefore leaves the previous submitter in place.
+                        // A replaced submitter is disposed.
+                        if (this.lastFmSubmitter != null)
+                        {
+                            ((IDisposable)this.lastFmSubmitter).Dispose();
+                        }
+
                         this.lastFmSubmitter = lfsm;
 
                         // ListManager must be initialized with the new submitter before an open
@@ -713,6 +721,7 @@ namespace TagBar.GUI
             // Clearing the reference matters because ApplyCustomSettings checks it to decide
             // whether to renew the dialog's lists, and Dispose checks it to decide whether to
             // dispose the dialog.
+            this.preferencesDialog.Dispose();
             this.preferencesDialog = null;
             this.notifyIcon.ContextMenuStrip = this.contextMenuStrip;
         }
