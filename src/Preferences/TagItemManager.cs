@@ -6,8 +6,6 @@ namespace TagBar.GUI.Preferences {
 	using System.Windows.Forms;
 	using TagBar;
 	using log4net;
-	using TagBar;
-	using TagBar;
 	using Version = VersionChecker.Version;
 
 	/// <summary>
