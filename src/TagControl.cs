@@ -21,7 +21,7 @@ namespace TagBar.GUI
 
         private SubmissionManager submissionManager;
         private ConfigurationManager config;
-        private string tagName;
+        private string categoryName;
         private string tagItemName;
         private string tagItemValue;
         private SubmitType submitType;
@@ -38,8 +38,8 @@ namespace TagBar.GUI
 
         public string CategoryName
         {
-            get { return tagName; }
-            set { tagName = value; }
+            get { return categoryName; }
+            set { categoryName = value; }
         }
 
         public string TagItemName
@@ -116,26 +116,26 @@ namespace TagBar.GUI
         /// <summary>
         /// Controls built without a mode default to Track.
         /// </summary>
-        public TagControl(SubmissionManager submissionManager, ConfigurationManager config, string tagName, string tagItemName, string tagItemValue, SubmitType submitType)
-            : this(submissionManager, config, tagName, tagItemName, tagItemValue, submitType, TagMode.Track)
+        public TagControl(SubmissionManager submissionManager, ConfigurationManager config, string categoryName, string tagItemName, string tagItemValue, SubmitType submitType)
+            : this(submissionManager, config, categoryName, tagItemName, tagItemValue, submitType, TagMode.Track)
         {
         }
 
-        public TagControl(SubmissionManager submissionManager, ConfigurationManager config, string tagName, string tagItemName, string tagItemValue, SubmitType submitType, TagMode submitMode)
+        public TagControl(SubmissionManager submissionManager, ConfigurationManager config, string categoryName, string tagItemName, string tagItemValue, SubmitType submitType, TagMode tagMode)
             : this()
         {
-            Reinitialize(submissionManager, config, tagName, tagItemName, tagItemValue, submitType, submitMode);
+            Reinitialize(submissionManager, config, categoryName, tagItemName, tagItemValue, submitType, tagMode);
         }
 
-        public void Reinitialize(SubmissionManager submissionManager, ConfigurationManager config, string tagName, string tagItemName, string tagItemValue, SubmitType submitType, TagMode submitMode)
+        public void Reinitialize(SubmissionManager submissionManager, ConfigurationManager config, string categoryName, string tagItemName, string tagItemValue, SubmitType submitType, TagMode tagMode)
         {
             this.submissionManager = submissionManager;
             this.config = config;
-            this.tagName = tagName;
+            this.categoryName = categoryName;
             this.tagItemName = tagItemName;
             this.tagItemValue = tagItemValue;
             this.submitType = submitType;
-            this.tagMode = submitMode;
+            this.tagMode = tagMode;
 
             DragDrop -= new DragEventHandler(lblTag_DragDrop);
             DragDrop += new DragEventHandler(lblTag_DragDrop);
@@ -173,7 +173,7 @@ namespace TagBar.GUI
 
             // The name is unique only when the category, item name and value combination is
             // unique.
-            Name = "tagControl_" + tagName + "_" + tagItemName + "_" + tagItemValue;
+            Name = "tagControl_" + categoryName + "_" + tagItemName + "_" + tagItemValue;
 
             labelText.Text = TagItemName;
 
@@ -257,9 +257,8 @@ namespace TagBar.GUI
             {
                 if (e.Data.GetDataPresent(typeof(System.String)))
                 {
-                    string rdata1 = (string)e.Data.GetData(typeof(System.String));
                     // Only the first line of a multi-line string drop is examined.
-                    string[] urlDrops = rdata1.Split('\n');
+                    string[] urlDrops = ((string)e.Data.GetData(typeof(System.String))).Split('\n');
                     string UrlAddress = HttpUtility.UrlDecode(urlDrops[0]);
                     List<string> matchStrings = new List<string>();
                     matchStrings.Add(@"http://www.last.fm/music/");
@@ -269,7 +268,7 @@ namespace TagBar.GUI
                     foreach (string matchString in matchStrings)
                     {
                         // Each prefix is used as a regex pattern without anchoring, so it can
-                        // match anywhere in the string. Replace on line 265 removes every
+                        // match anywhere in the string. The Replace below removes every
                         // occurrence, not only the leading one.
                         Regex candidate = new Regex(matchString);
                         if (candidate.IsMatch(UrlAddress))
