@@ -60,16 +60,6 @@ namespace TagBar.GUI
             set { labelText.ForeColor = value; }
         }
 
-        public string Textt
-        {
-            get { return base.Text; }
-            set
-            {
-                labelText.Text = value;
-                base.Text = value;
-            }
-        }
-
         public override string Text
         {
             get { return base.Text; }
