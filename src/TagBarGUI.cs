@@ -154,8 +154,6 @@ namespace TagBar.GUI
                 // bottom edge, so the two windows overlap by a single row.
                 this.infoBox.Left = this.Left + this.Width - this.infoBox.Width;
                 this.infoBox.Top = this.Top + this.Height - 1;
-                this.infoBox.GotFocus -= new EventHandler(this.infoBox_GotFocus);
-                this.infoBox.GotFocus += new EventHandler(this.infoBox_GotFocus);
             }
         }
 
